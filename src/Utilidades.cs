@@ -1,0 +1,98 @@
+using System;
+
+namespace Dalrazo.Filtros
+{
+
+    public static class Utilidades
+    {
+
+        private static bool Iguales(char p_caracter1, char p_caracter2)
+        {
+            string v_caracter1 = new string(p_caracter1, 1);
+            string v_caracter2 = new string(p_caracter2, 1);
+            bool v_iguales = string.Equals(v_caracter1, v_caracter2, StringComparison.CurrentCultureIgnoreCase);
+            return v_iguales;
+        }
+
+        public static unsafe bool OracleLike(this string p_texto, string p_patron)
+        {
+            if (p_texto is null) return false;
+            fixed (char* _text = p_texto, _pattern = p_patron, _empty = string.Empty, _empty2 = string.Empty)
+            {
+                var text = _text;
+                var pattern = _pattern;
+                var v_caracterComodin = false;
+                var v_comodinComodinText = _empty;
+                var v_comodinComodinPattern = _empty2;
+
+                while (*pattern != '\0')
+                {
+                    // Si encuentro \% o \_ o \\ hasta que sigo
+                    if (*pattern == '\\' && (pattern[1] == '%' || pattern[1] == '_' || pattern[1] == '\\'))
+                    {
+                        pattern++; // hasta el comodín o \
+                        if (!Iguales(*pattern, *text)) return false;
+                    }
+                    else
+                    {
+                        // Mientras encuentro % o _ hasta que no sea un comodín
+                        while (*pattern == '%' || *pattern == '_')
+                        {   // para los % anoto inicio
+                            if (*pattern == '%')
+                            {
+                                v_caracterComodin = true;
+                            }
+                            // para los _ incremento el text
+                            if (*pattern == '_')
+                            {
+                                if (*text == '\0') return false;
+                                text++;
+                            }
+                            //% anulan comparaciones exactas
+                            if (v_caracterComodin)
+                            {
+                                v_comodinComodinText = pattern;
+                            }
+                            pattern++; // hasta el próximo
+                        }
+
+                        // Para los %, ojo no hay que dejar comodines adelantados
+                        if (v_caracterComodin)
+                        {   // si estoy al final del texto es un fallo siempre
+                            while (*text != '\0' && !Iguales(*pattern, *text)) text++; // hasta final o posible acierto
+                                                                                       // significa que sólo quedó el % al final
+                            if (*text == '\0' && *pattern == '\0') return true;
+                            if (*text == '\0' && *pattern != '\0') return false;
+                            v_comodinComodinPattern = text;
+                            v_caracterComodin = false;
+                        }
+
+                        // Las mirillas están donde deben
+                        if (!Iguales(*pattern, *text) || (pattern[1] == '\0' && text[1] != '\0'))
+                        {
+
+                            // Reviso si eran del anterior % o es un fallo tal cual iba la cosa
+                            if (*v_comodinComodinPattern == '\0' || v_comodinComodinPattern[1] == '\0')
+                            {
+                                return false;
+                            }
+
+                            // la mirilla del texto se reposiciona justo donde el comodín
+                            // puede estar para intentar reproducirlo, tendrá que ser al siguiente
+                            text = v_comodinComodinPattern;
+                            // la mirilla del patrón se vuelve al comodín anterior
+                            pattern = v_comodinComodinText;
+                            // a ver si estoy o no en un %
+                            v_caracterComodin = true;
+                        }
+                    }
+                    // siguiente caracter
+                    text++;
+                    pattern++;
+                }
+                // Los finiquitamos a ambos?
+                return *text == '\0';
+            }
+        }
+    }
+}
