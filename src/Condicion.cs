@@ -126,6 +126,18 @@ namespace Dalrazo.Filtros
 
             { typeof (int      ),  Comparer<int>       .Default },
             { typeof (int?     ),  Comparer<int?>      .Default },
+
+            { typeof (float    ),  Comparer<float>     .Default },
+            { typeof (float?   ),  Comparer<float?>    .Default },
+
+            { typeof (double   ),  Comparer<double>    .Default },
+            { typeof (double?  ),  Comparer<double?>   .Default },
+
+            { typeof (decimal  ),  Comparer<decimal>   .Default },
+            { typeof (decimal? ),  Comparer<decimal?>  .Default },
+
+            { typeof (DateTime ),  Comparer<DateTime>  .Default },
+            { typeof (DateTime?),  Comparer<DateTime?> .Default },
         };
     }
 }
