@@ -243,7 +243,7 @@ namespace Dalrazo.Filtros
                         if (v_condicion is NodoFiltroDistinto || v_proximo is NodoFiltroDistinto)
                             v_condicion = new NodoFiltroY(v_condicion, v_proximo);
                         else
-                            v_condicion = new NodoFiltroO(v_condicion, v_proximo);
+                            v_condicion = AnadeAlternativa(v_condicion, v_proximo);
                     }
 
                     if (actual != Simbolo.Fin)
@@ -251,6 +251,28 @@ namespace Dalrazo.Filtros
 
                     return v_condicion;
                 }
+            }
+
+            /// <summary>
+            /// Añade una alternativa sin negación a la disyunción de la condición, dejando las negaciones fuera de ella.
+            /// </summary>
+            /// <param name="p_condicion">Condición compilada hasta el momento.</param>
+            /// <param name="p_alternativa">Nodo sin negación a añadir.</param>
+            /// <returns>Nodo que representa la condición con la alternativa añadida.</returns>
+            private static INodoFiltro AnadeAlternativa(INodoFiltro p_condicion, INodoFiltro p_alternativa)
+            {
+                if (p_condicion is NodoFiltroDistinto)
+                    return new NodoFiltroY(p_condicion, p_alternativa);
+
+                if (p_condicion is NodoFiltroY v_y)
+                {
+                    if (v_y.Segundo is NodoFiltroDistinto)
+                        return new NodoFiltroY(AnadeAlternativa(v_y.Primero, p_alternativa), v_y.Segundo);
+                    else
+                        return new NodoFiltroY(v_y.Primero, AnadeAlternativa(v_y.Segundo, p_alternativa));
+                }
+
+                return new NodoFiltroO(p_condicion, p_alternativa);
             }
 
             /// <summary>

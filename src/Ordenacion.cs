@@ -24,7 +24,8 @@ namespace Dalrazo.Filtros
         public static Expression GeneraExpressionMiembro<TObjeto>(ParameterExpression p_parametro, string p_nombre)
         {
             var v_tipo = typeof(TObjeto);
-            var v_propInfo = v_tipo.GetProperty(p_nombre, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            var v_propInfo = v_tipo.GetProperty(p_nombre, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)
+                ?? throw new Exception(string.Format("No existe la propiedad pública {0} para ordenar {1}", p_nombre, v_tipo.Name));
             var v_getMethod = v_propInfo.GetGetMethod()!;
             var v_instanceParameter = p_parametro;
             var v_expressionMethod = Expression.Property(v_instanceParameter, v_getMethod);

@@ -27,8 +27,8 @@ namespace Dalrazo.Filtros
 
                 while (*pattern != '\0')
                 {
-                    // Si encuentro \% o \_ o \\ hasta que sigo
-                    if (*pattern == '\\' && (pattern[1] == '%' || pattern[1] == '_' || pattern[1] == '\\'))
+                    // Si encuentro \% o \_ o \\ antes de cualquier % (sin vuelta atrás posible) hasta que sigo
+                    if (*v_comodinComodinPattern == '\0' && *pattern == '\\' && (pattern[1] == '%' || pattern[1] == '_' || pattern[1] == '\\'))
                     {
                         pattern++; // hasta el comodín o \
                         if (!Iguales(*pattern, *text)) return false;
@@ -55,6 +55,8 @@ namespace Dalrazo.Filtros
                             }
                             pattern++; // hasta el próximo
                         }
+                        // Tras los comodines o un % anterior, \% o \_ o \\ valen por el carácter escapado
+                        if (*pattern == '\\' && (pattern[1] == '%' || pattern[1] == '_' || pattern[1] == '\\')) pattern++;
 
                         // Para los %, ojo no hay que dejar comodines adelantados
                         if (v_caracterComodin)
@@ -66,6 +68,9 @@ namespace Dalrazo.Filtros
                             v_comodinComodinPattern = text;
                             v_caracterComodin = false;
                         }
+
+                        // Si ambos terminaron, acierto
+                        if (*pattern == '\0' && *text == '\0') break;
 
                         // Las mirillas están donde deben
                         if (!Iguales(*pattern, *text) || (pattern[1] == '\0' && text[1] != '\0'))

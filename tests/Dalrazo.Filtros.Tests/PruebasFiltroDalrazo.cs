@@ -14,6 +14,7 @@ public class PruebasFiltroDalrazo
     [InlineData( "CD", "CC..CG", true )]
     [InlineData( "BB", "B%, <> BB", false )]
     [InlineData( "b", "--a", true )]
+    [InlineData( "B", "A, --B, B..C", false )]
     [InlineData( "abc", "A%", true )]
     [InlineData( "ana", "ANA", true )]
     [InlineData( "x", "<x", false )]
@@ -48,7 +49,7 @@ public class PruebasFiltroDalrazo
     [Fact]
     public void ToString_ImprimeElFiltro()
     {
-        Assert.Equal( "A o B o CC -> CG y <>BB o >=5", new FiltroDalrazo( "A, B, CC..CG, <> BB, >=5" ).ToString() );
+        Assert.Equal( "A o B o CC -> CG o >=5 y <>BB", new FiltroDalrazo( "A, B, CC..CG, <> BB, >=5" ).ToString() );
     }
 
     [Theory]
@@ -58,6 +59,8 @@ public class PruebasFiltroDalrazo
     [InlineData( "abcbc", "%bc", true )]
     [InlineData( "a%c", "a\\%c", true )]
     [InlineData( "abc", "a\\%c", false )]
+    [InlineData( "a%b", "%\\%b", true )]
+    [InlineData( "_bb%ca%", "%b\\%%", true )]
     [InlineData( "a\\c", "a\\\\c", true )]
     [InlineData( "abc", "ab", false )]
     [InlineData( null, "%", false )]
