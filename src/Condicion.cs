@@ -54,16 +54,16 @@ namespace Dalrazo.Filtros
             return v_comparacion;
         }
 
-        private static Expression GeneraComparador( Criterio p_criterio, MemberExpression v_valorDePropiedad )
+        private static Expression GeneraComparador( Criterio p_criterio, MemberExpression p_valorDePropiedad )
         {
             Expression v_parteDelComparadorReferidaAlPrimerArgumento;
-            if (v_valorDePropiedad.Type == typeof( string ))
+            if (p_valorDePropiedad.Type == typeof( string ))
             {
                 v_parteDelComparadorReferidaAlPrimerArgumento = Expression.Constant( p_criterio.SensibleMayusculas ? StringComparer.CurrentCulture : StringComparer.CurrentCultureIgnoreCase );
             }
             else
             {
-                v_parteDelComparadorReferidaAlPrimerArgumento = Expression.Constant( comparadores[v_valorDePropiedad.Type] );
+                v_parteDelComparadorReferidaAlPrimerArgumento = Expression.Constant( comparadores[p_valorDePropiedad.Type] );
             }
 
             return v_parteDelComparadorReferidaAlPrimerArgumento;
@@ -90,7 +90,7 @@ namespace Dalrazo.Filtros
         private static object ConvierteAEnteroNullable( string p_busqueda )
         => string.IsNullOrEmpty( p_busqueda ) ? null : (int?)int.Parse( p_busqueda );
 
-        private static object ConvertirAFloatNullable( string p_busqueda )
+        private static object ConvierteAFlotanteNullable( string p_busqueda )
         => string.IsNullOrEmpty( p_busqueda ) ? null : (float?)float.Parse( p_busqueda );
 
         private static object ConvierteADobleNullable( string p_busqueda )
@@ -110,7 +110,7 @@ namespace Dalrazo.Filtros
             { typeof (int      ),                     p_busqueda => int.Parse      ( p_busqueda ) },
             { typeof (int?     ),                     ConvierteAEnteroNullable     },
             { typeof (float    ),                     p_busqueda => float.Parse    ( p_busqueda ) },
-            { typeof (float?   ),                     ConvertirAFloatNullable      },
+            { typeof (float?   ),                     ConvierteAFlotanteNullable   },
             { typeof (double   ),                     p_busqueda => double.Parse   ( p_busqueda ) },
             { typeof (double?  ),                     p_busqueda => ConvierteADobleNullable  ( p_busqueda ) },
             { typeof (decimal  ),                     p_busqueda => decimal.Parse  ( p_busqueda ) },

@@ -25,9 +25,9 @@ namespace Dalrazo.Filtros
         /// <param name="p_condicion">Reglas del filtro.</param>
         public FiltroDalrazo(String p_condicion)
         {
-            Compilador v_constructor = new Compilador();
+            Compilador v_compilador = new Compilador();
 
-            this.nodo = v_constructor.Compila(p_condicion);
+            this.nodo = v_compilador.Compila(p_condicion);
         }
 
         #region Propiedades
@@ -677,14 +677,14 @@ namespace Dalrazo.Filtros
             /// <summary>
             /// Lógica de evaluación del nodo de comparación proporcionado.
             /// </summary>
-            /// <param name="v_nodo">Nodo de comparación.</param>
-            public void Visita(NodoFiltroComparacion v_nodo)
+            /// <param name="p_nodo">Nodo de comparación.</param>
+            public void Visita(NodoFiltroComparacion p_nodo)
             {
                 IComparer<T> v_comparador = comparador;
                 Func<String, T> v_convertidor = convertidor;
-                String v_valor2 = v_nodo.Texto;
+                String v_valor2 = p_nodo.Texto;
 
-                switch (v_nodo.Operador)
+                switch (p_nodo.Operador)
                 {
                     case NodoFiltroOperador.Menor:
                         Func = new Predicate<T>(p_valor1 =>
@@ -738,10 +738,10 @@ namespace Dalrazo.Filtros
             /// <summary>
             /// Lógica de evaluación del nodo de negación.
             /// </summary>
-            /// <param name="v_nodo">Nodo de negación.</param>
-            public void Visita(NodoFiltroDistinto v_nodo)
+            /// <param name="p_nodo">Nodo de negación.</param>
+            public void Visita(NodoFiltroDistinto p_nodo)
             {
-                v_nodo.Valor.Acepta(this);
+                p_nodo.Valor.Acepta(this);
 
                 Predicate<T> v_func = Func;
 
@@ -751,10 +751,10 @@ namespace Dalrazo.Filtros
             /// <summary>
             /// Lógica de evaluación del nodo de patrones.
             /// </summary>
-            /// <param name="v_nodo">Nodo de patrón.</param>
-            public void Visita(NodoFiltroPatron v_nodo)
+            /// <param name="p_nodo">Nodo de patrón.</param>
+            public void Visita(NodoFiltroPatron p_nodo)
             {
-                String v_patron = v_nodo.Texto;
+                String v_patron = p_nodo.Texto;
 
                 Func = new Predicate<T>(p_valor => Utilidades.OracleLike(Convert.ToString(p_valor), v_patron));
             }
@@ -762,14 +762,14 @@ namespace Dalrazo.Filtros
             /// <summary>
             /// Lógica de evaluación del nodo de disyunción.
             /// </summary>
-            /// <param name="v_nodo">Nodo de disyunción.</param>
-            public void Visita(NodoFiltroO v_nodo)
+            /// <param name="p_nodo">Nodo de disyunción.</param>
+            public void Visita(NodoFiltroO p_nodo)
             {
-                v_nodo.Primero.Acepta(this);
+                p_nodo.Primero.Acepta(this);
 
                 Predicate<T> v_func1 = Func;
 
-                v_nodo.Segundo.Acepta(this);
+                p_nodo.Segundo.Acepta(this);
 
                 Predicate<T> v_func2 = Func;
 
@@ -779,14 +779,14 @@ namespace Dalrazo.Filtros
             /// <summary>
             /// Lógica de evaluación del nodo de conjunción.
             /// </summary>
-            /// <param name="v_nodo">Nodo de conjunción.</param>
-            public void Visita(NodoFiltroY v_nodo)
+            /// <param name="p_nodo">Nodo de conjunción.</param>
+            public void Visita(NodoFiltroY p_nodo)
             {
-                v_nodo.Primero.Acepta(this);
+                p_nodo.Primero.Acepta(this);
 
                 Predicate<T> v_func1 = Func;
 
-                v_nodo.Segundo.Acepta(this);
+                p_nodo.Segundo.Acepta(this);
 
                 Predicate<T> v_func2 = Func;
 
@@ -796,12 +796,12 @@ namespace Dalrazo.Filtros
             /// <summary>
             /// Lógica de evaluación del nodo de literales.
             /// </summary>
-            /// <param name="v_nodo">Nodo de literales.</param>
-            public void Visita(NodoFiltroLiteral v_nodo)
+            /// <param name="p_nodo">Nodo de literales.</param>
+            public void Visita(NodoFiltroLiteral p_nodo)
             {
                 IComparer<T> v_comparador = comparador;
                 Func<String, T> v_convertidor = convertidor;
-                String v_literal = v_nodo.Texto;
+                String v_literal = p_nodo.Texto;
 
                 Func = new Predicate<T>(p_valor => v_comparador.Compare(p_valor, v_convertidor(v_literal)) == 0);
             }
@@ -809,20 +809,20 @@ namespace Dalrazo.Filtros
             /// <summary>
             /// Lógica de evaluación del nodo nulo.
             /// </summary>
-            public void Visita(NodoFiltroNulo v_nodo)
+            public void Visita(NodoFiltroNulo p_nodo)
             {
             }
 
             /// <summary>
             /// Lógica de evaluación del nodo de rangos.
             /// </summary>
-            /// <param name="v_nodo">Nodo de rangos.</param>
-            public void Visita(NodoFiltroRango v_nodo)
+            /// <param name="p_nodo">Nodo de rangos.</param>
+            public void Visita(NodoFiltroRango p_nodo)
             {
                 IComparer<T> v_comparador = comparador;
                 Func<String, T> v_convertidor = convertidor;
-                String v_desde = v_nodo.Desde;
-                String v_hasta = v_nodo.Hasta;
+                String v_desde = p_nodo.Desde;
+                String v_hasta = p_nodo.Hasta;
 
                 Func = new Predicate<T>(p_valor => v_comparador.Compare(p_valor, v_convertidor(v_desde)) >= 0 && !(v_comparador.Compare(p_valor, v_convertidor(v_hasta)) > 0));
             }
@@ -871,16 +871,16 @@ namespace Dalrazo.Filtros
             /// <summary>
             /// Constructor de la clase expresora.
             /// </summary>
-            /// <param name="v_propiedad">Campo textual a evaluar.</param>
+            /// <param name="p_propiedad">Campo textual a evaluar.</param>
             /// <param name="p_comparador">Objetico guía que define el método de comparación.</param>
-            /// <param name="p_convertidor">Método que convierte texto a valor del tipo de dato del parámetro v_propiedad.</param>
+            /// <param name="p_convertidor">Método que convierte texto a valor del tipo de dato del parámetro p_propiedad.</param>
             /// <param name="p_usoDeExpresion">Interpretación para la presencia de comodines para contenidos en el árbol resultante.</param>
-            public Expresor(Expression v_propiedad, Expression p_comparador, Delegate p_convertidor, UsoDeExpresion p_usoDeExpresion)
+            public Expresor(Expression p_propiedad, Expression p_comparador, Delegate p_convertidor, UsoDeExpresion p_usoDeExpresion)
             {
                 this.comparador = p_comparador;
                 this.convertidor = p_convertidor;
-                this.propiedad = v_propiedad;
-                this.metodoComparar = p_comparador.Type.GetMethod("Compare", new Type[] { v_propiedad.Type, v_propiedad.Type });
+                this.propiedad = p_propiedad;
+                this.metodoComparar = p_comparador.Type.GetMethod("Compare", new Type[] { p_propiedad.Type, p_propiedad.Type });
                 this.usoDeExpresion = p_usoDeExpresion;
                 this.Expr = Expression.Constant(true);
             }

@@ -22,13 +22,13 @@ namespace Dalrazo.Filtros
                 var text = _text;
                 var pattern = _pattern;
                 var v_caracterComodin = false;
-                var v_comodinComodinText = _empty;
-                var v_comodinComodinPattern = _empty2;
+                var v_comodinEnPatron = _empty;
+                var v_reintentoEnTexto = _empty2;
 
                 while (*pattern != '\0')
                 {
                     // Si encuentro \% o \_ o \\ antes de cualquier % (sin vuelta atrás posible) hasta que sigo
-                    if (*v_comodinComodinPattern == '\0' && *pattern == '\\' && (pattern[1] == '%' || pattern[1] == '_' || pattern[1] == '\\'))
+                    if (*v_reintentoEnTexto == '\0' && *pattern == '\\' && (pattern[1] == '%' || pattern[1] == '_' || pattern[1] == '\\'))
                     {
                         pattern++; // hasta el comodín o \
                         if (!Iguales(*pattern, *text)) return false;
@@ -51,7 +51,7 @@ namespace Dalrazo.Filtros
                             //% anulan comparaciones exactas
                             if (v_caracterComodin)
                             {
-                                v_comodinComodinText = pattern;
+                                v_comodinEnPatron = pattern;
                             }
                             pattern++; // hasta el próximo
                         }
@@ -65,7 +65,7 @@ namespace Dalrazo.Filtros
                                                                                        // significa que sólo quedó el % al final
                             if (*text == '\0' && *pattern == '\0') return true;
                             if (*text == '\0' && *pattern != '\0') return false;
-                            v_comodinComodinPattern = text;
+                            v_reintentoEnTexto = text;
                             v_caracterComodin = false;
                         }
 
@@ -77,16 +77,16 @@ namespace Dalrazo.Filtros
                         {
 
                             // Reviso si eran del anterior % o es un fallo tal cual iba la cosa
-                            if (*v_comodinComodinPattern == '\0' || v_comodinComodinPattern[1] == '\0')
+                            if (*v_reintentoEnTexto == '\0' || v_reintentoEnTexto[1] == '\0')
                             {
                                 return false;
                             }
 
                             // la mirilla del texto se reposiciona justo donde el comodín
                             // puede estar para intentar reproducirlo, tendrá que ser al siguiente
-                            text = v_comodinComodinPattern;
+                            text = v_reintentoEnTexto;
                             // la mirilla del patrón se vuelve al comodín anterior
-                            pattern = v_comodinComodinText;
+                            pattern = v_comodinEnPatron;
                             // a ver si estoy o no en un %
                             v_caracterComodin = true;
                         }
