@@ -29,7 +29,6 @@ namespace Dalrazo.Filtros
 
         private static Expression GeneraComparacion( ParameterExpression p_parametroInstancia, string p_filtro, Criterio p_criterio, UsoDeExpresion p_usoDeExpresion )
         {
-            var v_parametroRepresentacionTexto = Expression.Parameter( typeof( string ) );
             var v_valorDePropiedad = Expression.Property( p_parametroInstancia, p_filtro );
 
             Expression v_comparacion;

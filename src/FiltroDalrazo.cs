@@ -922,9 +922,7 @@ namespace Dalrazo.Filtros
             {
                 p_nodo.Valor.Acepta(this);
 
-                Expression v_expr = Expr;
-
-                Expr = Expression.Not(v_expr);
+                Expr = Expression.Not(Expr);
             }
 
             /// <summary>
@@ -934,7 +932,6 @@ namespace Dalrazo.Filtros
             public void Visita(NodoFiltroPatron p_nodo)
             {
                 Object v_valor = convertidor.DynamicInvoke(p_nodo.Texto);
-                UnaryExpression v_patron = Expression.Convert(Expression.Constant(v_valor), typeof(String));
 
                 switch (usoDeExpresion)
                 {
@@ -1023,7 +1020,6 @@ namespace Dalrazo.Filtros
 
                 UnaryExpression v_literal_desde = Expression.Convert(Expression.Constant(v_desde), propiedad.Type);
                 UnaryExpression v_literal_hasta = Expression.Convert(Expression.Constant(v_hasta), propiedad.Type);
-                ConstantExpression v_nulo = Expression.Constant(0);
                 MethodCallExpression v_comparacion_desde = Expression.Call(this.comparador, metodoComparar, propiedad, v_literal_desde);
                 MethodCallExpression v_comparacion_hasta = Expression.Call(this.comparador, metodoComparar, propiedad, v_literal_hasta);
                 Expression v_desde_expr = Expression.GreaterThanOrEqual(v_comparacion_desde, Expression.Constant(0));

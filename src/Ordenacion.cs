@@ -27,8 +27,7 @@ namespace Dalrazo.Filtros
             var v_propInfo = v_tipo.GetProperty(p_nombre, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase)
                 ?? throw new Exception(string.Format("No existe la propiedad pública {0} para ordenar {1}", p_nombre, v_tipo.Name));
             var v_getMethod = v_propInfo.GetGetMethod()!;
-            var v_instanceParameter = p_parametro;
-            var v_expressionMethod = Expression.Property(v_instanceParameter, v_getMethod);
+            var v_expressionMethod = Expression.Property(p_parametro, v_getMethod);
             return v_expressionMethod;
         }
 
@@ -127,19 +126,19 @@ namespace Dalrazo.Filtros
                 p++; // salta ' de inicio
                 while (*p != 0 && *p != '\'')
                 {
-                    v_campo.Append((char)*p);
+                    v_campo.Append(*p);
                     p++;
                 }
                 if (*p != '\'') throw new Exception(string.Format("Se espera ''' que finalice el nombre delimitado '{0}'", v_campo.ToString()));
                 p++; // salta ' de fin
             }
-            else if (char.IsLetter((char)*p))
+            else if (char.IsLetter(*p))
             {
-                v_campo.Append((char)*p);
+                v_campo.Append(*p);
                 p++;
-                while ((char.IsLetterOrDigit((char)*p) || (char)*p == '_' || (char)*p == '\\' || (char)*p == '.') || (char)*p == '-')
+                while ((char.IsLetterOrDigit(*p) || *p == '_' || *p == '\\' || *p == '.') || *p == '-')
                 {
-                    v_campo.Append((char)*p);
+                    v_campo.Append(*p);
                     p++;
                 }
             }

@@ -17,13 +17,13 @@ namespace Dalrazo.Filtros
         public static unsafe bool OracleLike(this string p_texto, string p_patron)
         {
             if (p_texto is null) return false;
-            fixed (char* _text = p_texto, _pattern = p_patron, _empty = string.Empty, _empty2 = string.Empty)
+            fixed (char* _text = p_texto, _pattern = p_patron, _empty = string.Empty)
             {
                 var text = _text;
                 var pattern = _pattern;
                 var v_caracterComodin = false;
                 var v_comodinEnPatron = _empty;
-                var v_reintentoEnTexto = _empty2;
+                var v_reintentoEnTexto = _empty;
 
                 while (*pattern != '\0')
                 {
