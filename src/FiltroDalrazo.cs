@@ -205,7 +205,7 @@ namespace Dalrazo.Filtros
             #region Constructor
 
             /// <summary>
-            /// Constructor de la clase contrusctora.
+            /// Constructor de la clase compiladora.
             /// </summary>
             public Compilador()
             {
