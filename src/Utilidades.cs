@@ -27,69 +27,60 @@ namespace Dalrazo.Filtros
 
                 while (*pattern != '\0')
                 {
-                    // Si encuentro \% o \_ o \\ antes de cualquier % (sin vuelta atrás posible) hasta que sigo
-                    if (*v_reintentoEnTexto == '\0' && *pattern == '\\' && (pattern[1] == '%' || pattern[1] == '_' || pattern[1] == '\\'))
-                    {
-                        pattern++; // hasta el comodín o \
-                        if (!Iguales(*pattern, *text)) return false;
-                    }
-                    else
-                    {
-                        // Mientras encuentro % o _ hasta que no sea un comodín
-                        while (*pattern == '%' || *pattern == '_')
-                        {   // para los % anoto inicio
-                            if (*pattern == '%')
-                            {
-                                v_caracterComodin = true;
-                            }
-                            // para los _ incremento el text
-                            if (*pattern == '_')
-                            {
-                                if (*text == '\0') return false;
-                                text++;
-                            }
-                            //% anulan comparaciones exactas
-                            if (v_caracterComodin)
-                            {
-                                v_comodinEnPatron = pattern;
-                            }
-                            pattern++; // hasta el próximo
-                        }
-                        // Tras los comodines o un % anterior, \% o \_ o \\ valen por el carácter escapado
-                        if (*pattern == '\\' && (pattern[1] == '%' || pattern[1] == '_' || pattern[1] == '\\')) pattern++;
-
-                        // Para los %, ojo no hay que dejar comodines adelantados
-                        if (v_caracterComodin)
-                        {   // si estoy al final del texto es un fallo siempre
-                            while (*text != '\0' && !Iguales(*pattern, *text)) text++; // hasta final o posible acierto
-                                                                                       // significa que sólo quedó el % al final
-                            if (*text == '\0' && *pattern == '\0') return true;
-                            if (*text == '\0' && *pattern != '\0') return false;
-                            v_reintentoEnTexto = text;
-                            v_caracterComodin = false;
-                        }
-
-                        // Si ambos terminaron, acierto
-                        if (*pattern == '\0' && *text == '\0') break;
-
-                        // Las mirillas están donde deben
-                        if (!Iguales(*pattern, *text) || (pattern[1] == '\0' && text[1] != '\0'))
+                    // Mientras encuentro % o _ hasta que no sea un comodín
+                    while (*pattern == '%' || *pattern == '_')
+                    {   // para los % anoto inicio
+                        if (*pattern == '%')
                         {
-
-                            // Reviso si eran del anterior % o es un fallo tal cual iba la cosa
-                            if (*v_reintentoEnTexto == '\0' || v_reintentoEnTexto[1] == '\0')
-                            {
-                                return false;
-                            }
-
-                            // la mirilla del texto se reposiciona justo donde el comodín
-                            // puede estar para intentar reproducirlo, tendrá que ser al siguiente
-                            text = v_reintentoEnTexto;
-                            // la mirilla del patrón se vuelve al comodín anterior
-                            pattern = v_comodinEnPatron;
-                            // a ver si estoy o no en un %
                             v_caracterComodin = true;
                         }
+                        // para los _ incremento el text
+                        if (*pattern == '_')
+                        {
+                            if (*text == '\0') return false;
+                            text++;
+                        }
+                        //% anulan comparaciones exactas
+                        if (v_caracterComodin)
+                        {
+                            v_comodinEnPatron = pattern;
+                        }
+                        pattern++; // hasta el próximo
+                    }
+                    // \% o \_ o \\ valen por el carácter escapado, también tras los comodines
+                    if (*pattern == '\\' && (pattern[1] == '%' || pattern[1] == '_' || pattern[1] == '\\')) pattern++;
+
+                    // Para los %, ojo no hay que dejar comodines adelantados
+                    if (v_caracterComodin)
+                    {   // si estoy al final del texto es un fallo siempre
+                        while (*text != '\0' && !Iguales(*pattern, *text)) text++; // hasta final o posible acierto
+                                                                                   // significa que sólo quedó el % al final
+                        if (*text == '\0' && *pattern == '\0') return true;
+                        if (*text == '\0' && *pattern != '\0') return false;
+                        v_reintentoEnTexto = text;
+                        v_caracterComodin = false;
+                    }
+
+                    // Si ambos terminaron, acierto
+                    if (*pattern == '\0' && *text == '\0') break;
+
+                    // Las mirillas están donde deben
+                    if (!Iguales(*pattern, *text) || (pattern[1] == '\0' && text[1] != '\0'))
+                    {
+
+                        // Reviso si eran del anterior % o es un fallo tal cual iba la cosa
+                        if (*v_reintentoEnTexto == '\0' || v_reintentoEnTexto[1] == '\0')
+                        {
+                            return false;
+                        }
+
+                        // la mirilla del texto se reposiciona justo donde el comodín
+                        // puede estar para intentar reproducirlo, tendrá que ser al siguiente
+                        text = v_reintentoEnTexto;
+                        // la mirilla del patrón se vuelve al comodín anterior
+                        pattern = v_comodinEnPatron;
+                        // a ver si estoy o no en un %
+                        v_caracterComodin = true;
                     }
                     // siguiente caracter
                     text++;
